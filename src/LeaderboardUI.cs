@@ -37,8 +37,9 @@ public class LeaderboardUI : MonoBehaviour
     public TMP_InputField myScorePasswordInput;
     public TMP_Text myScoreFeedbackText;
 
-    private string apiScores = "https://leaderboard.example/api/cosmicsurvivors/leaderboard/scores";
-    private string apiMyScore = "https://leaderboard.example/api/cosmicsurvivors/leaderboard/myscore";
+    [Header("Web API")]
+    public string apiScores = "https://leaderboard.example/api/cosmicsurvivors/leaderboard/scores";
+    public string apiMyScore = "https://leaderboard.example/api/cosmicsurvivors/leaderboard/myscore";
 
     // ================= VALIDATION =================
     private bool IsValidPassword(string password)
