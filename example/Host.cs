@@ -38,7 +38,8 @@ public static class Host
     {
         bool quit = false;
         Application.quitting += () => quit = true;
-        Start();
+        Load("MainMenu");
+        Show();
         string line;
         while (!quit && (line = Console.ReadLine()) != null)
         {
@@ -48,12 +49,15 @@ public static class Host
         }
     }
 
-    public static void Start()
+    static Host()
     {
         SceneManager.sceneLoaded += (scene, mode) => Build(scene.name);
-        SceneManager.LoadScene("MainMenu");
+    }
+
+    public static void Load(string scene)
+    {
+        SceneManager.LoadScene(scene);
         Frames();
-        Show();
     }
 
     // ================= INPUT =================
