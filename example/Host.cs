@@ -47,6 +47,8 @@ public static class Host
             Run(line);
             Show();
         }
+        // Closing the game quits it, which also saves PlayerPrefs.
+        if (!quit) Application.Quit();
     }
 
     static Host()
@@ -90,8 +92,8 @@ public static class Host
             case "key":
                 Input.Press(Enum.Parse<KeyCode>(target));
                 break;
-            case "touch" when found != null && GameObject.Find("Player") is GameObject player:
-                player.SendMessage("OnTriggerEnter2D", found.GetComponent<Collider2D>());
+            case "touch" when found?.GetComponent<Collider2D>() is Collider2D other && GameObject.Find("Player") is GameObject player:
+                player.SendMessage("OnTriggerEnter2D", other);
                 found.SendMessage("OnTriggerEnter2D", player.GetComponent<Collider2D>());
                 break;
             case "wait":
