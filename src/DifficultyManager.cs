@@ -18,6 +18,14 @@ public class DifficultyManager : MonoBehaviour
     {
         int difficulty = PlayerPrefs.GetInt("Difficulty", 1); // default = Normal (1)
 
+        // Saved gameplay values are shown as they are; the preset is only stored when none are saved.
+        if (PlayerPrefs.HasKey("ObstacleCount"))
+        {
+            UpdateSliders(PlayerPrefs.GetFloat("ObstacleCount"), PlayerPrefs.GetFloat("ObstacleSpeed"), PlayerPrefs.GetFloat("SpawnRate"), PlayerPrefs.GetFloat("RotationSpeed"));
+            UpdateCheckmarks(difficulty == 0, difficulty == 1, difficulty == 2);
+            return;
+        }
+
         switch (difficulty)
         {
             case 0: ApplyEasy(); break;

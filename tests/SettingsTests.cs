@@ -33,6 +33,7 @@ public class SettingsTests : PlayTest
         PlayerPrefs.SetFloat("SpawnRate", 1.26f);
         Host.Load("Settings");
         Assert.Equal(("33", "10.0", "1.3"), (Text("ObstacleCountValue"), Text("ObstacleSpeedValue"), Text("SpawnRateValue")));
+        Assert.Equal(33f, PlayerPrefs.GetFloat("ObstacleCount")); // DifficultyManager.Start keeps it
 
         Host.Run("set ObstacleCount 45");
         Assert.Equal("45", Text("ObstacleCountValue"));
