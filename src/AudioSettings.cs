@@ -67,7 +67,7 @@ public class AudioSettings : MonoBehaviour
     // === INPUT → SLIDER + MIXER ===
     public void OnMasterInputChanged(string text)
     {
-        int value = ParsePercent(text);
+        int value = ParsePercent(text, masterSlider.value);
         masterSlider.value = value;
         SetMixerVolume("MasterVolume", value);
         PlayerPrefs.SetInt(MASTER_KEY, value);
@@ -75,7 +75,7 @@ public class AudioSettings : MonoBehaviour
 
     public void OnMusicInputChanged(string text)
     {
-        int value = ParsePercent(text);
+        int value = ParsePercent(text, musicSlider.value);
         musicSlider.value = value;
         SetMixerVolume("MusicVolume", value);
         PlayerPrefs.SetInt(MUSIC_KEY, value);
@@ -83,19 +83,19 @@ public class AudioSettings : MonoBehaviour
 
     public void OnSFXInputChanged(string text)
     {
-        int value = ParsePercent(text);
+        int value = ParsePercent(text, sfxSlider.value);
         sfxSlider.value = value;
         SetMixerVolume("SFXVolume", value);
         PlayerPrefs.SetInt(SFX_KEY, value);
     }
 
     // === HELPERS ===
-    private int ParsePercent(string text)
+    private int ParsePercent(string text, float current)
     {
         if (int.TryParse(text, out int value))
             return Mathf.Clamp(value, 0, 100);
 
-        return 100;
+        return Mathf.RoundToInt(current);
     }
 
     private void SetMixerVolume(string parameterName, int percent)

@@ -19,8 +19,9 @@ public class SettingsTests : PlayTest
         Assert.Equal(("50", 50), (Text("MasterInput"), PlayerPrefs.GetInt("Audio_Master")));
         Assert.Equal(20f * MathF.Log10(0.5f), Volume("MasterVolume"), 4);
 
-        Host.Run("set MusicInput abc"); // not a number: full volume
-        Assert.Equal((100f, "100", 0f), (Find<Slider>("Music").value, Text("MusicInput"), Volume("MusicVolume")));
+        Host.Run("set MusicInput abc"); // not a number: the volume stays
+        Assert.Equal((70f, 70), (Find<Slider>("Music").value, PlayerPrefs.GetInt("Audio_Music")));
+        Assert.Equal(20f * MathF.Log10(0.7f), Volume("MusicVolume"), 4);
 
         Host.Run("set SFXInput -5"); // out of range: clamped, and silence is -80 dB
         Assert.Equal((0f, 0, -80f), (Find<Slider>("SFX").value, PlayerPrefs.GetInt("Audio_SFX"), Volume("SFXVolume")));
