@@ -114,7 +114,7 @@ public class LeaderboardUI : MonoBehaviour
             "\"password\":\"" + password + "\"," +
             "\"score\":" + score + "}";
 
-        UnityWebRequest req = new UnityWebRequest(apiScores, "POST");
+        using UnityWebRequest req = new UnityWebRequest(apiScores, "POST");
         byte[] bodyRaw = System.Text.Encoding.UTF8.GetBytes(json);
 
         req.uploadHandler = new UploadHandlerRaw(bodyRaw);
@@ -166,7 +166,7 @@ public class LeaderboardUI : MonoBehaviour
             "{\"name\":\"" + myScoreNameInput.text.Trim() + "\"," +
             "\"password\":\"" + myScorePasswordInput.text + "\"}";
 
-        UnityWebRequest req = new UnityWebRequest(apiMyScore, "POST");
+        using UnityWebRequest req = new UnityWebRequest(apiMyScore, "POST");
         byte[] bodyRaw = System.Text.Encoding.UTF8.GetBytes(json);
 
         req.uploadHandler = new UploadHandlerRaw(bodyRaw);
@@ -205,7 +205,7 @@ public class LeaderboardUI : MonoBehaviour
 
     IEnumerator GetScores()
     {
-        UnityWebRequest req = UnityWebRequest.Get(apiScores);
+        using UnityWebRequest req = UnityWebRequest.Get(apiScores);
         yield return req.SendWebRequest();
 
         if (req.result != UnityWebRequest.Result.Success)

@@ -4,7 +4,7 @@ using System.Net.Http;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : System.IDisposable
     {
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
@@ -24,6 +24,9 @@ namespace UnityEngine.Networking
         }
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerBuffer() };
+
+        // Nothing native is held here: the answer is read in full by SendWebRequest.
+        public void Dispose() { }
 
         public void SetRequestHeader(string name, string value) => headers[name] = value;
 
