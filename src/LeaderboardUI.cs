@@ -124,6 +124,14 @@ public class LeaderboardUI : MonoBehaviour
         yield return req.SendWebRequest();
         Debug.Log("[POST SCORE] " + req.downloadHandler.text);
 
+        if (req.result != UnityWebRequest.Result.Success)
+        {
+            submitPopup.SetActive(true);
+            if (submitFeedbackText != null)
+                submitFeedbackText.text = "Submit failed: " + req.error;
+            yield break;
+        }
+
         LoadLeaderboard();
     }
 
