@@ -286,6 +286,10 @@ public class HUD : MonoBehaviour
         // Screen coordinates start at the bottom left, while UI positions start at the top left,
         // so y is flipped.
         float startY = Screen.height - screenPos.y; // UI positions are top-left
+        // The panel can be scaled from the screen, and the target below is in panel coordinates.
+        Vector2 start = RuntimePanelUtils.ScreenToPanel(plusHealthCircle.panel, new Vector2(startX, startY));
+        startX = start.x;
+        startY = start.y;
 
         // Target = heart in HealthBarMask
         Rect maskBounds = healthBarMask.worldBound;

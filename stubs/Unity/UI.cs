@@ -125,11 +125,22 @@ namespace UnityEngine.UIElements
         // No layout here: the box starts at the element's left and top and has no size.
         public Rect worldBound => new Rect(style.left.value, style.top.value, 0f, 0f);
 
+        // The stand-in draws at screen scale, so no panel object is needed (see RuntimePanelUtils).
+        public IPanel panel => null;
+
         public IEnumerable<VisualElement> Children() => children;
 
         // The first descendant of type T with that name, depth first.
         public T Q<T>(string name) where T : VisualElement =>
             children.Select(c => c is T t && c.name == name ? t : c.Q<T>(name)).FirstOrDefault(found => found != null);
+    }
+
+    public interface IPanel { }
+
+    public static class RuntimePanelUtils
+    {
+        // Panels here are at screen scale: a top-left screen point is already a panel point.
+        public static Vector2 ScreenToPanel(IPanel panel, Vector2 screenPosition) => screenPosition;
     }
 
     public class TextElement : VisualElement
