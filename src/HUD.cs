@@ -69,7 +69,7 @@ public class HUD : MonoBehaviour
         shieldLabel = root.Q<Label>("ShieldLabel");
 
 
-        // Added for plus-health animation
+        // Plus-health animation
         plusHealthCircle = root.Q<VisualElement>("PlusHealthCircle");
         plusHealthLabel = root.Q<Label>("PlusHealthLabel");
 
